@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class TowerBase : MonoBehaviour {
+
+	public bool isHasTower;
+
+}
