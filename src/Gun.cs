@@ -233,7 +233,7 @@ public class Gun : MonoBehaviour
         star2.SetActive(false);
         star3.SetActive(false);
 
-		GameManager.Instance.AlterMoneyAvailable(-mTower.UpdateCost);
+		GameManager.Instance.AlterMoneyAvailable(-mTower.UpdateCost2);
 		mTower.UpdateCost = 60;
 	}
 
