@@ -165,14 +165,14 @@ public class Gun : MonoBehaviour
 			mTower.ShootWaitTime -= mTower.ShootWaitTime * 0.15f;
 		}else if (mTower.Level == 10){
 			mTower.Damage *= 2;
-			mTower.Range += 1 * Global.rangeSize;
+			mTower.Range += 3 * Global.rangeSize;
 		}else if(mTower.Level == 12 || mTower.Level == 13){
 			mTower.Damage += mTower.Damage/2;
 		}else if(mTower.Level >= 14 && mTower.Level <= 16){
 			mTower.Damage += mTower.Damage;
 			mTower.Range += 1 * Global.rangeSize;
 		}else if(mTower.Level == 17){
-			mTower.Damage *= 3;
+			mTower.Damage *= 2;
 			mTower.Range += 3 * Global.rangeSize;
 		}
 

@@ -44,6 +44,7 @@ public class StartClick : MonoBehaviour {
     }
 
     public void clickLoadTower(){
+        Time.timeScale = 1;
         Application.LoadLevel("Tower");
     }
 }

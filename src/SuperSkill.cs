@@ -71,7 +71,7 @@ public class SuperSkill : MonoBehaviour {
 			imgFinishPrice.gameObject.SetActive(true);
 		}
 		else {
-			if (PlayerPrefs.GetInt("star") >= 10) {
+			if (PlayerPrefs.GetInt("star") >= 20) {
 				int star = PlayerPrefs.GetInt("star") - 10;
 				txtStar.text = star + string.Empty;
 				if (!Global.Map.Equals("train")) {
