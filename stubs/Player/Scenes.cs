@@ -281,6 +281,7 @@ public static class Scenes {
 		gm.txtVictory = Txt("txtVictory", gm.pnVictory);
 		gm.txtLife = Txt("txtLife", gm.pnVictory);
 		gm.txtReward = Txt("txtReward", gm.pnVictory);
+		gm.txtReward.text = "0";
 		gm.imgStar1 = Img("imgStar1", gm.pnVictory);
 		gm.imgStar2 = Img("imgStar2", gm.pnVictory);
 		gm.imgStar3 = Img("imgStar3", gm.pnVictory);
