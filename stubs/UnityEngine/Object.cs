@@ -274,13 +274,12 @@ namespace UnityEngine
             return c;
         }
         public void StopCoroutine(IEnumerator routine) => Host.coroutines.RemoveAll(c => c.routine == routine);
-        public void StopAllCoroutines() => Host.coroutines.RemoveAll(c => c.owner == this);
 
         public void Invoke(string methodName, float time) =>
             Host.invokes.Add(new Host.Invocation { owner = this, method = methodName, at = Host.time + time });
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
@@ -291,7 +290,6 @@ namespace UnityEngine
         public Transform root => parentTransform == null ? this : parentTransform.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -336,7 +334,6 @@ namespace UnityEngine
                 localScale = value == null ? s : Vector3.Scale(s, Inv(value.lossyScale));
             }
         }
-        public void SetParent(Transform p) => parent = p;
 
         // A direct child by name, or a path of names separated by '/'.
         public Transform Find(string path)
@@ -352,6 +349,5 @@ namespace UnityEngine
         public Transform FindChild(string path) => Find(path);
 
         public void LookAt(Vector3 worldPosition, Vector3 worldUp) => rotation = Quaternion.LookRotation(worldPosition - position, worldUp);
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
     }
 }
