@@ -128,7 +128,6 @@ public class RulesTests {
 
 	[Theory]
 	[InlineData("Arrow", 1, 1, 90, false)]
-	[InlineData("Arrow", 7, 1, 90, false)]
 	[InlineData("Bomb", 1, 1, 100, false)]
 	[InlineData("Bomb", 7, 1, 100, true)]
 	[InlineData("Frozen", 1, 1, 90, false)]

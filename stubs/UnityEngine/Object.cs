@@ -40,7 +40,7 @@ namespace UnityEngine
             foreach (var pair in map.ToList())
                 if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
             copy.name = source.name + "(Clone)";
-            copy.activeSelf = true;
+            copy.activeSelf_ = true;
             if (position.HasValue) { copy.transform.position = position.Value; copy.transform.rotation = rotation.Value; }
             Host.roots.Add(copy);
             if (!Host.building) copy.Activated();
@@ -50,7 +50,7 @@ namespace UnityEngine
         static GameObject CopyTree(GameObject source, Transform parent, Dictionary<object, object> map)
         {
             var copy = new GameObject(source.name, false) { tag = source.tag, layer = source.layer };
-            copy.activeSelf = source.activeSelf;
+            copy.activeSelf_ = source.activeSelf_;
             map[source] = copy;
             Transform st = source.transform, ct = copy.transform;
             ct.localPosition = st.localPosition; ct.localRotation = st.localRotation; ct.localScale = st.localScale;
@@ -122,7 +122,7 @@ namespace UnityEngine
             return c;
         }
 
-        public bool activeSelf { get => activeSelf_; set => activeSelf_ = value; }
+        public bool activeSelf => activeSelf_;
         public bool activeInHierarchy => activeSelf_ && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         internal GameObject Root => transform.root.gameObject;
         internal bool InScene => !destroyed && Host.roots.Contains(Root);
@@ -252,8 +252,6 @@ namespace UnityEngine
                     .FirstOrDefault(x => x.Name == name);
             return methods[(type, name)] = m;
         }
-
-        internal bool Has(string message) => Method(GetType(), message) != null;
 
         internal void Send(string message, params object[] args)
         {
