@@ -223,7 +223,7 @@ public class Gun : MonoBehaviour
 	public void Upgrade2(){
 
 		mAnimator.SetBool("IsShoot", false);
-		mTower.Cost += mTower.UpdateCost;
+		mTower.Cost += mTower.UpdateCost2;
 		mTower.Level = 11;
 		mAnimator.SetInteger("Level", mTower.Level);
 		mTower.Range += 2 * Global.rangeSize;

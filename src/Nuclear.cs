@@ -248,7 +248,7 @@ public class Nuclear : MonoBehaviour
 	public void Upgrade2(){
 
 		mAnimator.SetBool("IsShoot", false);
-		mTower.Cost += mTower.UpdateCost;
+		mTower.Cost += mTower.UpdateCost2;
 		mTower.Level = 11;
 		mAnimator.SetInteger("Level", mTower.Level);
 		mTower.Damage = 10;

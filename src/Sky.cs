@@ -245,7 +245,7 @@ public class Sky : MonoBehaviour {
 
 	public void Upgrade2() {
 		mAnimator.SetBool("IsShoot", false);
-		mTower.Cost += mTower.UpdateCost;
+		mTower.Cost += mTower.UpdateCost2;
 		mTower.Level = 11;
 		mAnimator.SetInteger("Level", mTower.Level);
 		mTower.Range += 0.5f * Global.rangeSize;

@@ -190,6 +190,14 @@ public class GameTests {
 			Assert.Empty(g.All("GunTower(Clone)"));
 			g.Build(0, 0);
 			Assert.Equal(42, g.Gm.MoneyAvailable);
+			// After the second level-3 branch the sell pays two thirds of 20 + 15 + 15 + 60.
+			g.Gm.AlterMoneyAvailable(100);
+			g.Run(tower, "wait 0.3", up, "wait 0.3", tower, "wait 0.3", up, "wait 0.3", tower, "wait 0.3",
+				"tap " + (b.x + 2) + " " + (b.y + 2), "wait 0.3", tower, "wait 0.3");
+			Assert.Equal(11, Tower(g, "GunTower").GetComponent<Gun>().mTower.Level);
+			Assert.Equal("73", Host.Labels.First().Value);
+			g.Run("tap " + b.x + " " + (b.y - 1), "wait 0.3");
+			Assert.Equal(142 - 90 + 73, g.Gm.MoneyAvailable);
 			g.NoErrors();
 		}
 	}
