@@ -383,7 +383,7 @@ public class GameManager : MonoBehaviour
                     }
                     else
                     {
-                        txtReward.text = (1*reWard) + string.Empty;
+                        txtReward.text = (int)(1*reWard) + string.Empty;
                     }
                 }
 

@@ -216,6 +216,7 @@ public class RulesTests {
 	[InlineData(14, 3, 35, 4, 3, 2)]
 	[InlineData(2, 0, 10, 10, 1, 1)]
 	[InlineData(20, 2, 29, 3, 2, 1)]
+	[InlineData(7, 1, 20, 1, 1, 1)]
 	public void VictoryStarsAndRewardFollowLivesChapterAndEarlierStars(int level, int before, int lives, int reward, int kept, int shown) {
 		using (G g = new G()) {
 			PlayerPrefs.SetString("level" + level, level + "_1_" + before + "_" + (before > 0 ? 1 : 0));
