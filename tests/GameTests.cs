@@ -220,6 +220,11 @@ public class GameTests {
 			Assert.Contains(G.Arrows, a => a.tag == "FinishSkill");
 			Assert.Equal("90", g.Text("SuperSkill/txtStar"));
 			Assert.Equal(100, PlayerPrefs.GetInt("star"));
+			// On a zoom-2 map the turned arrows' rows leave no gap: runners between rows die too.
+			g.Go("Map", "level7");
+			hit = Enumerable.Range(0, 8).Select(i => G.Spawn(new Vector3(-14 + 4 * i, 5, 0), 1, 100, 0).mEnemy).ToList();
+			g.Run("click btnSuperSkill", "wait 2");
+			Assert.All(hit, m => Assert.True(m.Health <= 0));
 		}
 	}
 

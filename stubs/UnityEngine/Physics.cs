@@ -1,4 +1,4 @@
-// Stand-in for Unity's 2D physics, kept plain: axis-aligned boxes and circles, no gravity, bodies
+// Stand-in for Unity's 2D physics, kept plain: boxes (turned about z) and circles, no gravity, bodies
 // moved by their velocity in fixed steps, trigger messages when two colliders start to overlap.
 using System;
 using System.Collections.Generic;
@@ -30,7 +30,13 @@ namespace UnityEngine
         // The old name of offset.
         public Vector2 center { get => offset; set => offset = value; }
         internal override Vector2 Half => new Vector2(size.x * Lossy.x / 2, size.y * Lossy.y / 2);
-        internal override bool Contains(Vector2 p) => Math.Abs(p.x - Center.x) <= Half.x && Math.Abs(p.y - Center.y) <= Half.y;
+        // The box's own axes in the world: it turns with its transform about z.
+        internal Vector2 U => transform.rotation * Vector3.right;
+        internal Vector2 V => new Vector2(-U.y, U.x);
+        internal Vector2 Local(Vector2 p) => new Vector2(Vector2.Dot(p - Center, U), Vector2.Dot(p - Center, V));
+        // How far the box reaches from its center along a world axis.
+        internal float Reach(Vector2 axis) => Half.x * Math.Abs(Vector2.Dot(U, axis)) + Half.y * Math.Abs(Vector2.Dot(V, axis));
+        internal override bool Contains(Vector2 p) => Math.Abs(Local(p).x) <= Half.x && Math.Abs(Local(p).y) <= Half.y;
     }
 
     public class CircleCollider2D : Collider2D
@@ -81,14 +87,15 @@ namespace UnityEngine
             Vector2 ca = a.Center, cb = b.Center;
             if (a is CircleCollider2D ra && b is CircleCollider2D rb) return Vector2.Distance(ca, cb) <= ra.Radius + rb.Radius;
             if (a is CircleCollider2D) { var t = a; a = b; b = t; ca = a.Center; cb = b.Center; }
-            Vector2 h = a.Half;
+            var box = (BoxCollider2D)a;
+            Vector2 h = box.Half;
             if (b is CircleCollider2D circle)
             {
-                var nearest = new Vector2(Mathf.Clamp(cb.x, ca.x - h.x, ca.x + h.x), Mathf.Clamp(cb.y, ca.y - h.y, ca.y + h.y));
-                return Vector2.Distance(nearest, cb) <= circle.Radius;
+                Vector2 l = box.Local(cb);
+                return Vector2.Distance(new Vector2(Mathf.Clamp(l.x, -h.x, h.x), Mathf.Clamp(l.y, -h.y, h.y)), l) <= circle.Radius;
             }
-            Vector2 hb = b.Half;
-            return Math.Abs(ca.x - cb.x) <= h.x + hb.x && Math.Abs(ca.y - cb.y) <= h.y + hb.y;
+            var other = (BoxCollider2D)b;
+            return new[] { box.U, box.V, other.U, other.V }.All(axis => Math.Abs(Vector2.Dot(cb - ca, axis)) <= box.Reach(axis) + other.Reach(axis));
         }
 
         // Bodies move in steps of fixedDeltaTime; after each step new overlaps send OnTriggerEnter2D.
