@@ -83,7 +83,7 @@ public class DragDropBunny : MonoBehaviour {
 			newBunny = Instantiate (BunnyPrefab, BunnyGenerator.transform.position, Quaternion.identity) as GameObject;
 			newRange = Instantiate (RangePrefab, BunnyGenerator.transform.position, Quaternion.identity) as GameObject;
 			//设置攻击范围
-			newRange.GetComponent<Range>().setDistance(Constants.MinDistanceForGun);
+			newRange.GetComponent<Range>().setDistance(Constants.MinDistanceForGun * Global.rangeSize);
 			GeneratorState = 0;
 		}
 	}
