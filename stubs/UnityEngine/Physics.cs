@@ -19,7 +19,6 @@ namespace UnityEngine
         public Vector2 offset;
         internal Vector2 Center => transform.TransformPoint(offset);
         internal bool Active => enabled_ && !destroyed && gameObject.activeInHierarchy;
-        internal abstract Vector2 Half { get; }
         internal abstract bool Contains(Vector2 p);
         protected Vector2 Lossy { get { var s = transform.lossyScale; return new Vector2(Math.Abs(s.x), Math.Abs(s.y)); } }
     }
@@ -29,7 +28,7 @@ namespace UnityEngine
         public Vector2 size = new Vector2(1, 1);
         // The old name of offset.
         public Vector2 center { get => offset; set => offset = value; }
-        internal override Vector2 Half => new Vector2(size.x * Lossy.x / 2, size.y * Lossy.y / 2);
+        internal Vector2 Half => new Vector2(size.x * Lossy.x / 2, size.y * Lossy.y / 2);
         // The box's own axes in the world: it turns with its transform about z.
         internal Vector2 U => transform.rotation * Vector3.right;
         internal Vector2 V => new Vector2(-U.y, U.x);
@@ -43,7 +42,6 @@ namespace UnityEngine
     {
         public float radius = 0.5f;
         internal float Radius => radius * Math.Max(Lossy.x, Lossy.y);
-        internal override Vector2 Half => new Vector2(Radius, Radius);
         internal override bool Contains(Vector2 p) => Vector2.Distance(p, Center) <= Radius;
     }
 
