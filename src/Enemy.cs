@@ -290,7 +290,7 @@ public class Enemy : MonoBehaviour {
 	
     /// <summary>
     /// Subtracts FrozenDamage every 0.5 s while the indicator shows. Once health is 0 or below, the
-    /// next tick calls RemoveEnemy. The loop stops when the indicator is hidden or the object is
+    /// same tick calls RemoveEnemy. The loop stops when the indicator is hidden or the object is
     /// deactivated.
     /// </summary>
     IEnumerator enemyIsToxic (TowerModel tower){
@@ -299,7 +299,8 @@ public class Enemy : MonoBehaviour {
 				mEnemy.Health -= tower.FrozenDamage;
                 float scaleX = (float)mEnemy.Health / (float)FullHeath;
                 newHeath.transform.localScale = new Vector3 (scaleX, 1f, -0.1f);
-            } else {
+            }
+            if (mEnemy.Health <= 0) {
 				RemoveEnemy ();
 			}
 			yield return new WaitForSeconds (0.5f);

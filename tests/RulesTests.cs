@@ -180,6 +180,11 @@ public class RulesTests {
 			g.Run("wait 1");
 			Assert.Equal(health, poisoned.mEnemy.Health);
 			Assert.Equal(Vector3.zero, poisoned.transform.Find("Toxic").localScale);
+			// A tick that empties the health kills even when the poison wears off before the next.
+			Enemy last = Spawn(g, 2, 5);
+			Shoot(g, last, "Arrow", new TowerModel { FrozenDamage = 5, FrozenTime = 0.3f }, 11);
+			g.Run("wait 1.5");
+			Assert.False(last.gameObject.activeSelf);
 			g.NoErrors();
 		}
 	}
