@@ -487,13 +487,11 @@ public class GameManager : MonoBehaviour
                 break;
 
             case GameState.Won:
-                setVictory(Lives);
-                CurrentGameState = GameState.Pause;
+                pnVictory.SetActive(true);
                 break;
 
             case GameState.Lost:
-                setVictory(Lives);
-                CurrentGameState = GameState.Pause;
+                pnVictory.SetActive(true);
                 break;
         }
     }

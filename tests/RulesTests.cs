@@ -226,6 +226,8 @@ public class RulesTests {
 		using (G g = new G()) {
 			PlayerPrefs.SetString("level" + level, level + "_1_" + before + "_" + (before > 0 ? 1 : 0));
 			g.Go("Map", "level" + level).Finish(lives);
+			// Play pressed again after the end neither replays the game nor pays once more.
+			g.Run("click btnPlay", "wait 0.02", "click btnPlay", "wait 0.02");
 			Assert.Equal("VICTORY", g.Text("txtVictory"));
 			Assert.Equal(":" + lives, g.Text("txtLife"));
 			Assert.Equal(reward + "", g.Text("txtReward"));
