@@ -344,6 +344,10 @@ public class GameTests {
 			float halfW = 3.2f * 16 / 9, halfH = 3.2f;
 			Assert.InRange(cam.transform.position.x + halfW, 8, 9.3f);
 			Assert.InRange(cam.transform.position.y + halfH, 4, 5.3f);
+			// Zoomed out by a pinch there, the release snaps the wider view back inside the border.
+			g.Run("pinch -100", "tap 0 0", "wait 0.3");
+			Assert.InRange(cam.transform.position.x + 4.2f * 16 / 9, 8, 9.3f);
+			Assert.InRange(cam.transform.position.y + 4.2f, 4, 5.3f);
 			g.Run("tap 0 0", "tap 0 0");
 			Assert.Equal(5.6f, cam.orthographicSize, 3);
 			Assert.Equal(0, cam.transform.position.x);
