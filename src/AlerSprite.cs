@@ -11,6 +11,10 @@ public class AlerSprite : MonoBehaviour {
 		StartCoroutine (Alert ());
 	}
 
+	void OnDisable () {
+		StopAllCoroutines ();
+	}
+
 	IEnumerator Alert () {
 		Color color = GetComponent<SpriteRenderer> ().color;
 		color.a = 1;

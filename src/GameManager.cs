@@ -92,6 +92,9 @@ public class GameManager : MonoBehaviour
     // This is important to identify the round finish.
     private bool isClear;
 
+    // The groups of the current round that still have enemies to spawn.
+    private int groupsLeft;
+
     private GameObject SkyLine;
     private GameObject WayLine2;
     private GameObject WayLine ;
@@ -605,6 +608,7 @@ public class GameManager : MonoBehaviour
         yield return new WaitForSeconds(currentRound.WaitTime);
 
         // We will spawn the enemies after the specified time period.
+        groupsLeft = currentRound.Enemies.Count;
         for (int i = 0; i < currentRound.Enemies.Count; i++)
         {
             EnemiesModel fEnemies = currentRound.Enemies[i];
@@ -652,12 +656,12 @@ public class GameManager : MonoBehaviour
             Enemy enemyComponent = enemy.GetComponent<Enemy>();
             enemyComponent.mEnemy = fEnemies.Enemy[j];
             enemyComponent.EnemyKilled += OnEnemyKilled;
-            // If we reach the last round's last enemy, it is obvious that this
+            // If every group has spawned its last enemy, this
             // enemy is the last enemy of the wave, so we set the flag to true.
             // We dont want this to become false once more enemies are spawned.
             // This bool value is really important to decide the fate of the
             // game.
-            if (i == currentRound - 1 && j == fEnemies.Enemy.Count - 1)
+            if (j == fEnemies.Enemy.Count - 1 && --groupsLeft == 0)
             {
                 isClear = true;
             }
@@ -735,7 +739,7 @@ public class GameManager : MonoBehaviour
 
                 if (Lives <= 0)
                 {
-                    StopCoroutine(NextRound());
+                    StopAllCoroutines();
                     DestroyExistingEnemies();//Huy hết quái
                     CurrentGameState = GameState.Lost;
                     btnPlay.GetComponent<Image>().sprite = ValriroUtil.getSpritePath("Sprites/Background", "ic_play");

@@ -272,6 +272,7 @@ namespace UnityEngine
             return c;
         }
         public void StopCoroutine(IEnumerator routine) => Host.coroutines.RemoveAll(c => c.routine == routine);
+        public void StopAllCoroutines() => Host.coroutines.RemoveAll(c => c.owner == this);
 
         public void Invoke(string methodName, float time) =>
             Host.invokes.Add(new Host.Invocation { owner = this, method = methodName, at = Host.time + time });
