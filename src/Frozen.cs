@@ -164,8 +164,8 @@ public class Frozen : MonoBehaviour
 		mAnimator.SetInteger("Level", mTower.Level);
 		mTower.Range += 0.5f * Global.rangeSize;
 
-		// Levels 2-10 change the slow (FrozenSpeed) and its time; 12-17 the hit damage, the
-		// poison per tick (FrozenDamage) and the poison time (FrozenTime).
+		// Levels 2-10 change the slow (FrozenSpeed) and its time; 12-17 the hit damage, and 14-17
+		// also the poison per tick (FrozenDamage) and the poison time (FrozenTime).
 		if(mTower.Level == 2 || mTower.Level == 3){
 			mTower.FrozenTime += 2;
 		}else if(mTower.Level >= 4 && mTower.Level <= 6){
@@ -178,7 +178,6 @@ public class Frozen : MonoBehaviour
 			mTower.FrozenTime *= 2;
 		}else if(mTower.Level == 12 || mTower.Level == 13){
 			mTower.Damage += mTower.Damage/4;
-			mTower.FrozenDamage = 10;
 		}else if(mTower.Level >= 14 && mTower.Level <= 16){
 			mTower.Damage += mTower.Damage/2;
 			mTower.FrozenDamage = mTower.Level == 14 ? 7 : mTower.FrozenDamage + mTower.FrozenDamage/2;

@@ -38,6 +38,7 @@ namespace GoogleMobileAds.Api
         }
         public void LoadAd(AdRequest request) => client.LoadAd(request);
         public void Show() => client.ShowInterstitial();
+        public void Destroy() => client.DestroyInterstitial();
 
         void IAdListener.FireAdLoaded() => AdLoaded?.Invoke(this, EventArgs.Empty);
         void IAdListener.FireAdFailedToLoad(string message) { }

@@ -129,8 +129,8 @@ namespace Assets.Scripts.Util
         public static string[] Frozen_Detail ={"Enemy Speed: -30%\nFreeze Time: 2s\nRange: 3km\nSpeed: 1s","Enemy Speed: -30%\nFreeze Time: 4s (+2)\nRange: 3.5km (+0.5)\nSpeed: 1s","Enemy Speed: -30%\nFreeze Time: 6s (+2)\nRange: 4km (+0.5)\nSpeed: 1s",
             "Enemy Speed: -40% (-10%)\nFreeze Time: 6s\nRange: 4.5km (+0.5)\nSpeed: 1s","Enemy Speed: -50% (-10%)\nFreeze Time: 6s\nRange: 5km (+0.5)\nSpeed: 1s", "Enemy Speed: -60% (-10%)\nFreeze Time: 6s\nRange: 5.5km (+0.5)\nSpeed: 1s",
             "Enemy Speed: -63% (-3%)\nFreeze Time: 8s (+2)\nRange: 6km (+0.5)\nSpeed: 1s","Enemy Speed: -66% (-3%)\nFreeze Time: 10s (+2)\nRange: 6.5km (+0.5)\nSpeed: 1s","Enemy Speed: -69% (-3%)\nFreeze Time: 12s  (+2)\nRange: 7km (+0.5)\nSpeed: 1s",
-            "Enemy Speed: -80% (-11%)\nFreeze Time: 24s  (+12)\nRange: 7.5km (+0.5)\nSpeed: 1s","Damage:25\nToxic damge: 5\nToxic time: 6s\nRange: 4.5km (+0.5)\nSpeed: 1s","Damage:31 (+25%)\nToxic damge: 10\nToxic time: 6s\nRange: 5km (+0.5)\nSpeed: 1s",
-            "Damage:38 (+25%)\nToxic damge: 10\nToxic time: 6s\nRange: 5.5km (+0.5)\nSpeed: 1s","Damage:57 (+50%)\nToxic damge: 7 (+40%)\nToxic time: 8s (+2)\nRange: 6km (+0.5)\nSpeed: 1s","Damage:85 (+50%)\nToxic damge: 10 (+50%)\nToxic time: 10s (+2)\nRange: 6.5km (+0.5)\nSpeed: 1s",
+            "Enemy Speed: -80% (-11%)\nFreeze Time: 24s  (+12)\nRange: 7.5km (+0.5)\nSpeed: 1s","Damage:25\nToxic damge: 5\nToxic time: 6s\nRange: 4.5km (+0.5)\nSpeed: 1s","Damage:31 (+25%)\nToxic damge: 5\nToxic time: 6s\nRange: 5km (+0.5)\nSpeed: 1s",
+            "Damage:38 (+25%)\nToxic damge: 5\nToxic time: 6s\nRange: 5.5km (+0.5)\nSpeed: 1s","Damage:57 (+50%)\nToxic damge: 7 (+40%)\nToxic time: 8s (+2)\nRange: 6km (+0.5)\nSpeed: 1s","Damage:85 (+50%)\nToxic damge: 10 (+50%)\nToxic time: 10s (+2)\nRange: 6.5km (+0.5)\nSpeed: 1s",
             "Damage:127 (+50%)\nToxic damge: 15 (+50%)\nToxic time: 12s (+2)\nRange: 7km (+0.5)\nSpeed: 1s","Damage:254 (+100%)\nToxic damge: 30 (+100%)\nToxic time: 24s (+12)\nRange: 7.5km (+0.5)\nSpeed: 1s"};
 
         //Nuclear configurations
@@ -148,7 +148,7 @@ namespace Assets.Scripts.Util
         /// </summary>
         public static string[] Nuclear_Detail ={"Damge:10 points\nRange: 3km\nSpeed: 5s","Damge:15 points (+50%)\nRange: 3km\nSpeed: 5s","Damge:22 points (+50%)\nRange: 3km\nSpeed: 5s","Damge:44 points (+100%)\nRange: 4km (+1)\nSpeed: 5s",
             "Damge:88 points (+100%)\nRange: 5km (+1)\nSpeed: 5s","Damge:176 points (+100%)\nRange: 6km (+1)\nSpeed: 5s","Damge:211 points (+20%)\nRange: 6.5km (+0.5)\nSpeed: 5s","Damge:253 points (+20%)\nRange: 7km (+0.5)\nSpeed: 5s",
-            "Damge:303 points (+20%)\nRange: 7.5km (+0.5)\nSpeed: 5s","Damge:1212 points (+400%)\nRange: 10km (+2.5)\nSpeed: 5s", "Damge:10 points\nRange: 3km\nSpeed: 5s","Damge:13 points (+30%)\nRange: 3.5km (+0.5)\nSpeed: 5s",
+            "Damge:303 points (+20%)\nRange: 7.5km (+0.5)\nSpeed: 5s","Damge:1212 points (+300%)\nRange: 10km (+2.5)\nSpeed: 5s", "Damge:10 points\nRange: 3km\nSpeed: 5s","Damge:13 points (+30%)\nRange: 3.5km (+0.5)\nSpeed: 5s",
             "Damge:17 points (+30%)\nRange: 4km (+0.5)\nSpeed: 5s", "Damge:17 points\nRange: 4km\nSpeed: 5s","Damge:25 points (+50%)\nRange: 4km\nSpeed: 4.5s (-10%)","Damge:37 points (+50%)\nRange: 4km\nSpeed: 4.05s (-10%)",
             "Damge:74 points (+100%)\nRange: 6km (+2)\nSpeed: 4.05s"};
 
@@ -188,8 +188,8 @@ namespace Assets.Scripts.Util
         /// </summary>
         public static BannerView bannerView;
         /// <summary>
-        /// Holds only the most recent interstitial. Each showFullScreen call replaces it, and
-        /// HandleAdLoaded shows whatever it holds when the event fires.
+        /// Holds only the most recent interstitial. Each showFullScreen call destroys and replaces
+        /// it.
         /// </summary>
         private static InterstitialAd interstitial;
         /// <summary>
@@ -229,6 +229,10 @@ namespace Assets.Scripts.Util
         /// </summary>
         public static void showFullScreen()
         {
+            if (interstitial != null)
+            {
+                interstitial.Destroy();
+            }
             interstitial = new InterstitialAd(Constants.adUnitId2);
             if (PlayerPrefs.GetInt("IsRemovedAds") == 0)
             {
@@ -240,12 +244,11 @@ namespace Assets.Scripts.Util
             }
         }
         /// <summary>
-        /// Shows the interstitial held in the static field at event time, which is the one
-        /// showFullScreen created most recently.
+        /// Shows the interstitial that has loaded, the sender of the event.
         /// </summary>
         public static void HandleAdLoaded(object sender, EventArgs args)
         {
-            interstitial.Show();
+            ((InterstitialAd)sender).Show();
         }
     }
 
