@@ -30,6 +30,7 @@ public class TowerOption : MonoBehaviour {
 	}
 
 	void OnGUI() {
+		location = mainCamera.WorldToScreenPoint(transform.FindChild("TextPos").position);
 		GUI.Label(new Rect(location.x, Screen.height - location.y, 75 * TextSize.x, 30 * TextSize.y), mCost, TextStyle);
 	}
 
