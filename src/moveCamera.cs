@@ -1,9 +1,8 @@
 /*
  * Lets the player pan an orthographic camera by dragging and zoom it by pinching or
  * double-clicking, within the border sprite of the map. Start sets the zoom range from the map
- * name and the screen aspect. zoom and zoomFast refresh height and width (zoom also the view's
- * half-extents), which Update uses to rebuild the view corners CamTop and CamBottom around the
- * camera position. Dragging pans only
+ * name and the screen aspect. zoom and zoomFast refresh height and width, which Update uses to
+ * rebuild the view corners CamTop and CamBottom around the camera position. Dragging pans only
  * when zoomed in below maxCamSize and while DragDropBunny.isDragging is false. Releasing the
  * button snaps the view back if it overshoots the border by more than 0.3.
  */
