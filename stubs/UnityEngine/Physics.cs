@@ -25,7 +25,7 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size = new Vector2(1, 1);
+        public Vector2 size = Vector2.one;
         // The old name of offset.
         public Vector2 center { get => offset; set => offset = value; }
         internal Vector2 Half => new Vector2(size.x * Lossy.x / 2, size.y * Lossy.y / 2);
