@@ -270,7 +270,7 @@ public class TowerManager : MonoBehaviour
 
     private void clearLevel()
     {
-        for (int i = 1; i < 21; i++)
+        for (int i = 0; i < 21; i++)
         {
             int num = i / 3 + 1;
             int index = (i + 1) % 3;
