@@ -1,4 +1,4 @@
-// Game jobs (15-28): the Map scene played through the player.
+// The game: the Map scene played through the player.
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts;

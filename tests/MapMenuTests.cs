@@ -1,4 +1,4 @@
-// Map menu jobs (7-10), its opening chapter and unlocking rules, and its resume question.
+// The map menu, its opening chapter and unlocking rules, and its resume question.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// The rules the jobs rest on: saved game, level files, tower steps, hits, the end of a game,
+// The game's rules: saved game, level files, tower steps, hits, the end of a game,
 // unlocking and building.
 using System;
 using System.Collections.Generic;

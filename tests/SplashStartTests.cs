@@ -1,4 +1,4 @@
-// Splash and Start screen jobs (1-6, 29), and the resume question's Cancel paths.
+// The Splash and Start screens, their decoration, and the resume question's Cancel paths.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;

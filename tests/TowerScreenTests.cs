@@ -1,4 +1,4 @@
-// Tower screen jobs (11-14) and its second branch's marks and steps.
+// The tower screen and its second branch's marks and steps.
 using System.Linq;
 using Assets.Scripts.Util;
 using UnityEngine;
