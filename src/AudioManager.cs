@@ -8,7 +8,7 @@ public class AudioManager : MonoBehaviour {
 	public GameObject RunningSound;
 	public GameObject HorseSound;
 	public GameObject BicycleSound;
-	public GameObject MortobikeSound;
+	public GameObject MotorbikeSound;
 	public GameObject TankSound;
 	public GameObject LonelySound;
 	public GameObject HelicopterSound;
@@ -22,7 +22,7 @@ public class AudioManager : MonoBehaviour {
 	public GameObject ArrowSound;
 	public GameObject CanonSound;
 	public GameObject RocketStartSound;
-	public GameObject NuclearStarSound;
+	public GameObject NuclearStartSound;
 	public GameObject FlameSound;
 	public GameObject BombSound;
 	public GameObject RocketSound;
@@ -46,7 +46,7 @@ public class AudioManager : MonoBehaviour {
 	public void PlayRunning () { PlaySound(RunningSound); }
 	public void PlayHorse () { PlaySound(HorseSound); }
 	public void PlayBicycle () { PlaySound(BicycleSound); }
-	public void PlayMortobike () { PlaySound(MortobikeSound); }
+	public void PlayMotorbike () { PlaySound(MotorbikeSound); }
 	public void PlayTank () { PlaySound(TankSound); }
 	public void PlayLonely () { PlaySound(LonelySound); }
 	public void PlayHelicopter () { PlaySound(HelicopterSound); }
@@ -60,7 +60,7 @@ public class AudioManager : MonoBehaviour {
 	public void PlayArrowSound () { PlaySound(ArrowSound); }
 	public void PlayCanon () { PlaySound(CanonSound); }
 	public void PlayRocketStart () { PlaySound(RocketStartSound); }
-	public void PlayNuclearStar () { PlaySound(NuclearStarSound); }
+	public void PlayNuclearStart () { PlaySound(NuclearStartSound); }
 	public void PlayFlame () { PlaySound(FlameSound); }
 	public void PlayBomb () { PlaySound(BombSound); }
 	public void PlayRocket () { PlaySound(RocketSound); }

@@ -67,11 +67,11 @@ public class DragDropBunny : MonoBehaviour {
 			}
 		} else if (Input.GetMouseButton (0) && isDragging) {
 
-			drapGenerator();
+			dragGenerator();
 
 		} else if (Input.GetMouseButtonUp (0) && isDragging) {
 
-			stopDrapGenerator();
+			stopDragGenerator();
 		}
 	}
 
@@ -139,7 +139,7 @@ public class DragDropBunny : MonoBehaviour {
 
 	}
 
-	private void drapGenerator()
+	private void dragGenerator()
 	{
 		//将鼠标坐标转换为世界坐标
 		Vector3 curPosition = Camera.main.ScreenToWorldPoint (Input.mousePosition);
@@ -186,7 +186,7 @@ public class DragDropBunny : MonoBehaviour {
 		}
 	}
 
-	private void stopDrapGenerator()
+	private void stopDragGenerator()
 	{
 		isDragging = false;
 

@@ -18,8 +18,8 @@ public class Enemy : MonoBehaviour {
 
 	public EnemyModel mEnemy;
 
-	private Transform newHeath;
-	private Transform newHeathEmpty;
+	private Transform newHealth;
+	private Transform newHealthEmpty;
 	private Transform stune;
 	private Transform toxic;
 	private GameObject txtScorePlus;
@@ -34,7 +34,7 @@ public class Enemy : MonoBehaviour {
 	/// <summary>
 	/// Health at activation, used as the denominator for the bar scale.
 	/// </summary>
-	private int FullHeath;
+	private int FullHealth;
 
 	private Animator mAnimator;
 	
@@ -57,8 +57,8 @@ public class Enemy : MonoBehaviour {
 	void Awake () {
 		mEnemy = new EnemyModel();
 		
-		newHeath = transform.Find("HeathLive");
-		newHeathEmpty = transform.Find("HeathEmpty");
+		newHealth = transform.Find("HeathLive");
+		newHealthEmpty = transform.Find("HeathEmpty");
 		stune = transform.FindChild ("Stune");
         toxic = transform.FindChild("Toxic");
 
@@ -69,13 +69,13 @@ public class Enemy : MonoBehaviour {
 	}
 
 	void OnEnable () {
-		newHeath.localScale = new Vector3 (1f, 1f, -0.1f);
-		newHeathEmpty.localScale = new Vector3 (1f, 1f, -0.1f);
+		newHealth.localScale = new Vector3 (1f, 1f, -0.1f);
+		newHealthEmpty.localScale = new Vector3 (1f, 1f, -0.1f);
         LastToxic = 0;
         LastStune = 0;
 		nextWaypointIndex = 0;
 		mIsDie = false;
-		FullHeath = mEnemy.Health;
+		FullHealth = mEnemy.Health;
 		mAnimator.SetInteger ("State", mEnemy.State);
 		// Waypoints 3 selects Skypoints, 1 selects Waypoints and 2 selects Waypoints2; any other
 		// value leaves mWaypoints as it was.
@@ -112,13 +112,13 @@ public class Enemy : MonoBehaviour {
 		// Yaw 0 puts the bar half its width left of centre; the 180-degree yaw set in Update puts
 		// it to the right.
 		if (transform.eulerAngles.y == 0) {
-			x = transform.position.x - newHeathEmpty.renderer.bounds.size.x/2f;
+			x = transform.position.x - newHealthEmpty.renderer.bounds.size.x/2f;
 		} else {
-			x = transform.position.x + newHeathEmpty.renderer.bounds.size.x/2f;
+			x = transform.position.x + newHealthEmpty.renderer.bounds.size.x/2f;
 		}
 		myCollider2 = new Vector3(x,transform.position.y-0.1f,-0.1f);
-		newHeath.position = myCollider2;
-		newHeathEmpty.position = myCollider2;
+		newHealth.position = myCollider2;
+		newHealthEmpty.position = myCollider2;
 
 	}
 
@@ -134,7 +134,7 @@ public class Enemy : MonoBehaviour {
 			AudioManager.Instance.PlayBicycle ();
 			break;
 		case 4:
-			AudioManager.Instance.PlayMortobike ();
+			AudioManager.Instance.PlayMotorbike ();
 			break;
 		case 5:
 			AudioManager.Instance.PlayTank ();
@@ -229,8 +229,8 @@ public class Enemy : MonoBehaviour {
 
 				if (mEnemy.Health > 0) {
 					// E.g. 30 of 120 health scales the bar to 0.25.
-					float scaleX = (float)mEnemy.Health / (float)FullHeath;
-					newHeath.transform.localScale = new Vector3 (scaleX, 1f, -0.1f);
+					float scaleX = (float)mEnemy.Health / (float)FullHealth;
+					newHealth.transform.localScale = new Vector3 (scaleX, 1f, -0.1f);
 				} else {
 					RemoveEnemy ();
 				}
@@ -243,8 +243,8 @@ public class Enemy : MonoBehaviour {
 						int damage = target.GetComponent<GunExplosion> ().getDamage();
 						mEnemy.Health -= damage;
 						if (mEnemy.Health > 0) {
-							float scaleX = (float)mEnemy.Health / (float)FullHeath;
-							newHeath.localScale = new Vector3 (scaleX, 1f, -0.1f);
+							float scaleX = (float)mEnemy.Health / (float)FullHealth;
+							newHealth.localScale = new Vector3 (scaleX, 1f, -0.1f);
 						} else {
 							RemoveEnemy ();
 						}
@@ -297,8 +297,8 @@ public class Enemy : MonoBehaviour {
 		while (toxic.localScale != Vector3.zero) {
 			if (mEnemy.Health > 0) {
 				mEnemy.Health -= tower.FrozenDamage;
-                float scaleX = (float)mEnemy.Health / (float)FullHeath;
-                newHeath.transform.localScale = new Vector3 (scaleX, 1f, -0.1f);
+                float scaleX = (float)mEnemy.Health / (float)FullHealth;
+                newHealth.transform.localScale = new Vector3 (scaleX, 1f, -0.1f);
             }
             if (mEnemy.Health <= 0) {
 				RemoveEnemy ();
@@ -312,8 +312,8 @@ public class Enemy : MonoBehaviour {
 		if (mEnemy.Health <= 0 && !mIsDie) {
 			GameManager.Instance.AlterMoneyAvailable (mEnemy.SellCost);
 			txtScorePlus.GetComponent<Text> ().text = "+"+mEnemy.SellCost;
-			newHeath.localScale = new Vector3 (0f, 1f, -0.1f);
-			newHeathEmpty.localScale = new Vector3 (0f, 1f, -0.1f);
+			newHealth.localScale = new Vector3 (0f, 1f, -0.1f);
+			newHealthEmpty.localScale = new Vector3 (0f, 1f, -0.1f);
 			mIsDie = true;
 			mAnimator.SetBool ("IsDie", mIsDie);
 			mAnimator.SetInteger ("State", 0);

@@ -765,7 +765,7 @@ public class GameManager : MonoBehaviour
             Global.showBanner();
             pnSetting.SetActive(true);
             pnConfirm.SetActive(true);
-            stateCofirm = 1;
+            stateConfirm = 1;
         }
     }
 
@@ -803,19 +803,19 @@ public class GameManager : MonoBehaviour
         Instance.House.GetComponent<SpriteRenderer>().sprite = Instance.tower;
     }
 
-    private int stateCofirm;
+    private int stateConfirm;
 
     public void clickReset()
     {
         AudioManager.PlaySound(clickSound);
-        stateCofirm = 0;
+        stateConfirm = 0;
         pnConfirm.SetActive(true);
     }
 
     public void clickMap()
     {
         AudioManager.PlaySound(clickSound);
-        stateCofirm = 1;
+        stateConfirm = 1;
         pnConfirm.SetActive(true);
     }
 
@@ -824,11 +824,11 @@ public class GameManager : MonoBehaviour
         AudioManager.PlaySound(clickSound);
         imgLoading.SetActive(true);
         pnConfirm.SetActive(false);
-        if (stateCofirm == 0)
+        if (stateConfirm == 0)
         {
             StartClick.clickResetMap();
         }
-        else if (stateCofirm == 1)
+        else if (stateConfirm == 1)
         {
             StartClick.clickLoadMap();
         }

@@ -310,7 +310,7 @@ public class Nuclear : MonoBehaviour
 			if(mTower.Level >= 4 && mTower.Level <= 9){
                 AudioManager.Instance.PlayRocketStart();
             }else if(mTower.Level == 10){
-                AudioManager.Instance.PlayNuclearStar();
+                AudioManager.Instance.PlayNuclearStart();
             }
 		}
     }

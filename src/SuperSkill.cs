@@ -20,7 +20,7 @@ public class SuperSkill : MonoBehaviour {
 		txtStar.text = PlayerPrefs.GetInt("star") + string.Empty;
 	}
 
-	private void intTower() {
+	private void initTower() {
 		if (Global.Map.Equals("train") || Global.Map.Equals("level1") || Global.Map.Equals("level2") || Global.Map.Equals("level3") || Global.Map.Equals("level4") || Global.Map.Equals("level5") || Global.Map.Equals("level6")) {
 			mState = 1;
 		}
@@ -55,7 +55,7 @@ public class SuperSkill : MonoBehaviour {
 
 	public void createLevelSkill() {
 		if (isFirstTime || (!isFirstTime && PlayerPrefs.GetInt("star") >= 20)) {
-			intTower();
+			initTower();
 			createSkill(new Vector3(8f * mState, 0, 0));
 			createSkill(new Vector3(9f * mState, -2f * mState, 0));
 			createSkill(new Vector3(9f * mState, 2f * mState, 0));
