@@ -229,7 +229,7 @@ public class Enemy : MonoBehaviour {
 
 				if (mEnemy.Health > 0) {
 					// E.g. 30 of 120 health scales the bar to 0.25.
-					float scaleX = (float)mEnemy.Health / (float)FullHealth;
+					float scaleX = (float)mEnemy.Health / FullHealth;
 					newHealth.transform.localScale = new Vector3 (scaleX, 1f, -0.1f);
 				} else {
 					RemoveEnemy ();
@@ -243,7 +243,7 @@ public class Enemy : MonoBehaviour {
 						int damage = target.GetComponent<GunExplosion> ().getDamage();
 						mEnemy.Health -= damage;
 						if (mEnemy.Health > 0) {
-							float scaleX = (float)mEnemy.Health / (float)FullHealth;
+							float scaleX = (float)mEnemy.Health / FullHealth;
 							newHealth.localScale = new Vector3 (scaleX, 1f, -0.1f);
 						} else {
 							RemoveEnemy ();
@@ -297,7 +297,7 @@ public class Enemy : MonoBehaviour {
 		while (toxic.localScale != Vector3.zero) {
 			if (mEnemy.Health > 0) {
 				mEnemy.Health -= tower.FrozenDamage;
-                float scaleX = (float)mEnemy.Health / (float)FullHealth;
+                float scaleX = (float)mEnemy.Health / FullHealth;
                 newHealth.transform.localScale = new Vector3 (scaleX, 1f, -0.1f);
             }
             if (mEnemy.Health <= 0) {

@@ -119,9 +119,8 @@ public class Frozen : MonoBehaviour
 		transform.rotation = Quaternion.RotateTowards(transform.rotation, targetRotation, Time.deltaTime * 500f);
 		transform.eulerAngles = new Vector3(0f, 0f, transform.eulerAngles.z);
 
-		Vector3 enemyV3 = targetedEnemy.transform.position;
 		//Calculate direction
-		Vector2 curDir2 = enemyV3 - transform.position;
+		Vector2 curDir2 = targetedEnemy.transform.position - transform.position;
 
 		//Check angle
 		float curAngle = Vector2.Angle(transform.up, curDir2);

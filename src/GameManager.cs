@@ -219,11 +219,9 @@ public class GameManager : MonoBehaviour
 
     private void initTower(List<TowerModel> tower)
     {
-        GameObject fTower = null;
-
         for (int a = 0; a < tower.Count; a++)
         {
-            fTower = null;
+            GameObject fTower = null;
             if (tower[a].Stype.Equals("gun"))
             {
                 fTower = Instantiate(GunPre, new Vector3(tower[a].PosX, tower[a].PosY, 0), Quaternion.identity) as GameObject;

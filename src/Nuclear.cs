@@ -138,11 +138,8 @@ public class Nuclear : MonoBehaviour
 			}
 		}
 
-        Vector3 enemyV3 = targetedEnemy.transform.position;
 		//Calculate direction
-		Vector2 curDir2 = enemyV3 - transform.position;
-
-		curDir = curDir2;
+		curDir = targetedEnemy.transform.position - transform.position;
 		
 		if(Time.time - LastShootTime > mTower.ShootWaitTime){
 

@@ -42,7 +42,7 @@ public class moveCamera : MonoBehaviour {
 		}
 		// An aspect below 1.58 uses the larger range; e.g. 1024x768 (1.33) on a zoomSize 2 map
 		// gives 8.4 to 14.4, while 16:9 (1.78) gives 6.4 to 11.2.
-		if (((float)Screen.width / (float)Screen.height) < 1.58f) {
+		if (((float)Screen.width / Screen.height) < 1.58f) {
 			maxCamSize = 7.2f * Global.zoomSize;
 			minCamSize = 4.2f * Global.zoomSize;
 			is35 = true;

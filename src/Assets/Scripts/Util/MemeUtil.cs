@@ -18,8 +18,7 @@ namespace Assets.Scripts.Util
     {
         public static void saveWave(string map, int money,int life,int wave, int isfinishskill)
         {
-            string wavestring = string.Empty;
-            wavestring = map+"-" + money + "-" + life + "-" + wave + "-"+ isfinishskill +"@";
+            string wavestring = map+"-" + money + "-" + life + "-" + wave + "-"+ isfinishskill +"@";
             GameObject[] objs = GameObject.FindGameObjectsWithTag("Bunny");
             string towerstring = string.Empty;
             for (int i = 0; i < objs.Length; i++)
