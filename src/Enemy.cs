@@ -211,7 +211,7 @@ public class Enemy : MonoBehaviour {
 			GameObject target = col.gameObject;
 			// Arrow and FinishSkill hit every state, Bomb and Frozen only states up to 6, and Sky
 			// only states 7 and above.
-			if (target.tag == "Arrow" || target.tag == "FinishSkill" || (target.tag == "Bomb" && mEnemy.State <= 6) || (target.tag == "Frozen" && mEnemy.State <= 6) || (target.tag == "Sky" && mEnemy.State >= 7)) {
+			if (target.tag == "Arrow" || target.tag == "FinishSkill" || (target.tag == "Bomb" && mEnemy.State <= 6) || (target.tag == "Frozen" && mEnemy.State <= 6) || (target.tag == "Sky" && mEnemy.State >= EnemyState.Flying)) {
 				int damage = target.GetComponent<ArrowSkill> ().getTower ().Damage;
 				target.GetComponent<ArrowSkill> ().setExplosion (transform.position);
 
@@ -269,7 +269,7 @@ public class Enemy : MonoBehaviour {
                             StartCoroutine(enemyIsToxic(mTowerToxic));
                         }
                     }
-				} else if (mEnemy.State >= 7) {
+				} else if (mEnemy.State >= EnemyState.Flying) {
 					if (n == 14 || n == 15) {
 						mTowerFrozen = target.GetComponent<GunExplosion> ().getTower();
 						LastStune = Time.time;
@@ -323,7 +323,7 @@ public class Enemy : MonoBehaviour {
             // Death sounds play only while MusicSound is 0; states 7–9 use the sky sound.
             if (PlayerPrefs.GetInt("MusicSound") == 0)
             {
-                if (mEnemy.State >= 7 && mEnemy.State <= 9)
+                if (mEnemy.State >= EnemyState.Flying && mEnemy.State <= EnemyState.FlyingFrozen)
                 {
                     AudioManager.PlaySound(DeathSoundSky);
                 }
