@@ -26,27 +26,27 @@ namespace Assets.Scripts
             level.Waypoints2 = Points(root.Element("Way2"));
             level.Skypoints = Points(root.Element("Sky"));
             level.TowerBases = Points(root.Element("Bases"));
-            foreach (XElement r in root.Elements("Round"))
+            foreach (XElement roundElement in root.Elements("Round"))
             {
                 RoundModel round = new RoundModel();
-                round.WaitTime = (float)r.Attribute("Wait");
-                float health = (float)r.Attribute("Health");
-                float pay = (float)r.Attribute("Pay");
-                foreach (XElement g in r.Elements("Group"))
+                round.WaitTime = (float)roundElement.Attribute("Wait");
+                float health = (float)roundElement.Attribute("Health");
+                float pay = (float)roundElement.Attribute("Pay");
+                foreach (XElement groupElement in roundElement.Elements("Group"))
                 {
                     EnemiesModel group = new EnemiesModel();
-                    group.Waypoints = (int)g.Attribute("Path");
-                    group.WaitTime = (float)g.Attribute("Wait");
-                    foreach (string e in Split(g.Value))
+                    group.Waypoints = (int)groupElement.Attribute("Path");
+                    group.WaitTime = (float)groupElement.Attribute("Wait");
+                    foreach (string entry in Split(groupElement.Value))
                     {
-                        string[] n = e.Split('*');
-                        string[] s = n[0].Split(':');
-                        for (int i = n.Length > 1 ? int.Parse(n[1]) : 1; i > 0; i--)
+                        string[] countParts = entry.Split('*');
+                        string[] fields = countParts[0].Split(':');
+                        for (int i = countParts.Length > 1 ? int.Parse(countParts[1]) : 1; i > 0; i--)
                         {
                             EnemyModel enemy = new EnemyModel();
-                            enemy.State = int.Parse(s[0]);
-                            enemy.WaitTime = s.Length > 1 ? Number(s[1]) : (float)g.Attribute("Gap");
-                            enemy.Waypoints = s.Length > 2 ? int.Parse(s[2]) : group.Waypoints;
+                            enemy.State = int.Parse(fields[0]);
+                            enemy.WaitTime = fields.Length > 1 ? Number(fields[1]) : (float)groupElement.Attribute("Gap");
+                            enemy.Waypoints = fields.Length > 2 ? int.Parse(fields[2]) : group.Waypoints;
                             enemy.Speed = Constants.Enemy_Speed[enemy.State];
                             enemy.Health = (int)(Constants.Enemy_Heart[enemy.State] * health);
                             enemy.SellCost = Math.Max(1, (int)(Constants.Enemy_Cost[enemy.State] * pay));
