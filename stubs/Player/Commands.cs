@@ -8,48 +8,48 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public static class Commands {
-	static readonly CultureInfo C = CultureInfo.InvariantCulture;
+	static readonly CultureInfo Invariant = CultureInfo.InvariantCulture;
 	// The commands with numbers and how many each needs.
 	static readonly string[] Inputs = { "click", "tap", "drag", "pinch", "key", "show" };
 	static readonly Dictionary<string, int> Numbers = new Dictionary<string, int> { { "wait", 1 }, { "tap", 2 }, { "drag", 4 }, { "pinch", 1 } };
 
 	// Runs one command line; false ends the player (quit, or the game quit).
 	public static bool Run(string line) {
-		string[] a = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-		if (a.Length == 0) return true;
+		string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0) return true;
 		// Names may hold blanks ("Main Camera").
-		string rest = string.Join(" ", a.Skip(1));
-		float[] f = a.Skip(1).Select(x => float.TryParse(x, NumberStyles.Float, C, out float v) ? v : float.NaN).ToArray();
+		string rest = string.Join(" ", words.Skip(1));
+		float[] values = words.Skip(1).Select(x => float.TryParse(x, NumberStyles.Float, Invariant, out float v) ? v : float.NaN).ToArray();
 		int need;
 		KeyCode key = KeyCode.None;
-		if (Numbers.TryGetValue(a[0], out need) && (f.Length < need || f.Take(need).Any(float.IsNaN))
-			|| a[0] == "key" && !Enum.TryParse(rest, true, out key)) {
+		if (Numbers.TryGetValue(words[0], out need) && (values.Length < need || values.Take(need).Any(float.IsNaN))
+			|| words[0] == "key" && !Enum.TryParse(rest, true, out key)) {
 			Host.Print("error: bad command: " + line);
 			return true;
 		}
-		if (Array.IndexOf(Inputs, a[0]) >= 0) Ready();
-		switch (a[0]) {
+		if (Array.IndexOf(Inputs, words[0]) >= 0) Ready();
+		switch (words[0]) {
 		case "quit":
 			return false;
 		case "wait":
-			for (int n = (int)Math.Round(f[0] * 50); n > 0 && !Host.Quit; n--) Frame();
+			for (int n = (int)Math.Round(values[0] * 50); n > 0 && !Host.Quit; n--) Frame();
 			break;
 		case "click":
 			Click(rest);
 			break;
 		case "tap":
-			Vector3 p = ToScreen(f[0], f[1]);
+			Vector3 p = ToScreen(values[0], values[1]);
 			Mouse(p, true);
 			Mouse(p, false);
 			break;
 		case "drag":
-			Vector3 from = ToScreen(f[0], f[1]), to = ToScreen(f[2], f[3]);
+			Vector3 from = ToScreen(values[0], values[1]), to = ToScreen(values[2], values[3]);
 			for (int i = 0; i <= 10; i++) Mouse(from + (to - from) * (i / 10f), true);
 			Mouse(to, false);
 			break;
 		case "pinch":
 			// Two touches about the screen centre whose spacing grows from s to s + d.
-			float d = f[0], s = Math.Max(300, 100 - d);
+			float d = values[0], s = Math.Max(300, 100 - d);
 			Input.SetTouches(Finger(-1, s, d), Finger(1, s, d));
 			Frame();
 			break;
@@ -58,10 +58,10 @@ public static class Commands {
 			Frame();
 			break;
 		case "show":
-			Show(a.Length > 1 ? rest : null);
+			Show(words.Length > 1 ? rest : null);
 			break;
 		default:
-			Host.Print("error: unknown command: " + a[0]);
+			Host.Print("error: unknown command: " + words[0]);
 			break;
 		}
 		return !Host.Quit;
@@ -144,16 +144,16 @@ public static class Commands {
 			list = Active(top.Value.transform, cut > 0 ? top.Key.Substring(0, cut) : null);
 		}
 		foreach (KeyValuePair<string, GameObject> e in list.ToList()) Host.Print(Describe(e.Key, e.Value));
-		foreach (KeyValuePair<Rect, string> l in Host.Labels) Host.Print("label (" + N(l.Key.x) + ", " + N(l.Key.y) + ") " + l.Value);
+		foreach (KeyValuePair<Rect, string> l in Host.Labels) Host.Print("label (" + Format(l.Key.x) + ", " + Format(l.Key.y) + ") " + l.Value);
 	}
 
-	static string N(float v) {
-		return (Math.Round(v, 2) + 0.0).ToString("0.00", C);
+	static string Format(float v) {
+		return (Math.Round(v, 2) + 0.0).ToString("0.00", Invariant);
 	}
 
 	static string Describe(string path, GameObject go) {
 		Vector3 p = go.transform.position, scale = go.transform.localScale;
-		string s = path + " (" + N(p.x) + ", " + N(p.y) + ")";
+		string s = path + " (" + Format(p.x) + ", " + Format(p.y) + ")";
 		Text text = go.GetComponent<Text>();
 		if (text != null) s += " text=\"" + (text.text + "").Replace("\n", "\\n") + "\"";
 		SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
@@ -161,12 +161,12 @@ public static class Commands {
 		Sprite sprite = sr != null ? sr.sprite : img != null ? img.sprite : null;
 		if (sprite != null) s += " sprite=" + sprite.name;
 		float alpha = sr != null ? sr.color.a : img != null ? img.color.a : 1;
-		if (alpha < 1) s += " alpha=" + N(alpha);
-		if (scale != Vector3.one) s += " scale=(" + N(scale.x) + ", " + N(scale.y) + ", " + N(scale.z) + ")";
+		if (alpha < 1) s += " alpha=" + Format(alpha);
+		if (scale != Vector3.one) s += " scale=(" + Format(scale.x) + ", " + Format(scale.y) + ", " + Format(scale.z) + ")";
 		Button b = go.GetComponent<Button>();
 		if (b != null && !b.enabled) s += " disabled";
 		Camera cam = go.GetComponent<Camera>();
-		if (cam != null) s += " size=" + N(cam.orthographicSize);
+		if (cam != null) s += " size=" + Format(cam.orthographicSize);
 		return s;
 	}
 }
