@@ -39,9 +39,9 @@ namespace Assets.Scripts
                     group.WaitTime = (float)groupElement.Attribute("Wait");
                     foreach (string entry in Split(groupElement.Value))
                     {
-                        string[] countParts = entry.Split('*');
-                        string[] fields = countParts[0].Split(':');
-                        for (int i = countParts.Length > 1 ? int.Parse(countParts[1]) : 1; i > 0; i--)
+                        string[] enemyAndCount = entry.Split('*');
+                        string[] fields = enemyAndCount[0].Split(':');
+                        for (int i = enemyAndCount.Length > 1 ? int.Parse(enemyAndCount[1]) : 1; i > 0; i--)
                         {
                             EnemyModel enemy = new EnemyModel();
                             enemy.State = int.Parse(fields[0]);
